@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ClosePopUp : MonoBehaviour
+{
+    public void Close()
+    {
+    }
+}
