@@ -4,5 +4,6 @@ public class ClosePopUp : MonoBehaviour
 {
     public void Close()
     {
+        Destroy(gameObject);
     }
 }
