@@ -254,6 +254,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Ceil(float f) => MathF.Ceiling(f);
+        public static int Max(int a, int b) => Math.Max(a, b);
     }
 
     public static class Debug

@@ -168,10 +168,9 @@ public class GameTests
         Assert.Equal(-19, Steer(KeyCode.W).y);
     }
 
-    [Fact]
-    public void TailBite_ShowsHighScore_CountsDownToANewSnake()
+    // Four foods, then a U-turn into the tail.
+    void BiteTail()
     {
-        Click(assets.start);
         for (int i = 0; i < 4; i++)
         {
             Feed();
@@ -181,6 +180,13 @@ public class GameTests
         Steer(KeyCode.A);
         Steer(KeyCode.S);
         Engine.Frame();
+    }
+
+    [Fact]
+    public void TailBite_ShowsHighScore_CountsDownToANewSnake()
+    {
+        Click(assets.start);
+        BiteTail();
         Assert.Equal(("4", 4), (assets.highScore.GetComponent<TMP_Text>().text, handler.highscore));
         Assert.Equal(0, assets.snakeHolder.childCount);
         Assert.True(assets.logo.activeSelf);
@@ -192,6 +198,14 @@ public class GameTests
         Engine.Frame();
         Assert.False(assets.snakeStart.activeSelf);
         Assert.Equal(0, Length);
+        // The new snake's food comes every 4 s, as before: one in 4.5 s, on the desktop or eaten.
+        assets.snakeGameWindow.GetComponent<SnakeGameHandler>().maxFoodCount = 10;
+        Engine.Run(4.5f);
+        Steer(KeyCode.D);
+        Assert.Equal(1, assets.foodHolder.childCount + Length);
+        // Closing the window with the shorter new snake keeps the high score.
+        Click(assets.snakeClose);
+        Assert.Equal(4, handler.highscore);
     }
 
     [Fact]
@@ -231,6 +245,15 @@ public class GameTests
         string month = Month;
         Engine.Run(3);
         Assert.Equal((month, 1), (Month, handler.popUpHandler.childCount));
+    }
+
+    [Fact]
+    public void PowerButtonInTheRestartCountdownKeepsTheHighScore()
+    {
+        Click(assets.start);
+        BiteTail();
+        Click(PowerButton);
+        Assert.Equal(4, handler.highscore);
     }
 
     [Fact]

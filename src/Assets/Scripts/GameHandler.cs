@@ -181,7 +181,7 @@ public class GameHandler : MonoBehaviour
     {
         if (GameAssets.instance.snakeGameWindow.GetComponent<SnakeGameHandler>().snakeHead)
         {
-            highscore = GameAssets.instance.snakeGameWindow.GetComponent<SnakeGameHandler>().snakeHead.GetComponent<Snake>().GetSnakeCount();
+            highscore = Mathf.Max(highscore, GameAssets.instance.snakeGameWindow.GetComponent<SnakeGameHandler>().snakeHead.GetComponent<Snake>().GetSnakeCount());
         }
         Destroy(GameAssets.instance.snakeGameWindow);
         Destroy(GameAssets.instance.snakeIcon);
@@ -233,11 +233,11 @@ public class GameHandler : MonoBehaviour
         {
             if (GameAssets.instance.snakeGameWindow.GetComponent<SnakeGameHandler>().snakeHead)
             {
-                highscore = GameAssets.instance.snakeGameWindow.GetComponent<SnakeGameHandler>().snakeHead.GetComponent<Snake>().GetSnakeCount();
+                highscore = Mathf.Max(highscore, GameAssets.instance.snakeGameWindow.GetComponent<SnakeGameHandler>().snakeHead.GetComponent<Snake>().GetSnakeCount());
             }
             else
             {
-                highscore = 0;
+                highscore = Mathf.Max(highscore, 0);
             }
             Destroy(GameAssets.instance.snakeGameWindow); // close mini game
             Destroy(GameAssets.instance.snakeIcon);

@@ -31,6 +31,7 @@ public class SnakeGameHandler : MonoBehaviour
     {
         SpawnSnakeHead();
 
+        CancelInvoke(); // drop a food spawn left over from the last game
         InvokeRepeating("SpawnFood", 1f, 4f);
         foodCount = 0;
     }
