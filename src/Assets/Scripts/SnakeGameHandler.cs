@@ -110,8 +110,6 @@ public class SnakeGameHandler : MonoBehaviour
         }
         if (foodCount < maxFoodCount)
         {
-            float horDif = GameAssets.instance.borderLeft.localScale.x;
-            float verDif = GameAssets.instance.borderBot.localScale.y;
             int randomX = (int)Random.Range(GameAssets.instance.borderLeft.localPosition.x + (int)Mathf.Ceil(GameAssets.instance.borderLeft.localScale.x), GameAssets.instance.borderRight.localPosition.x - (int)Mathf.Ceil(GameAssets.instance.borderLeft.localScale.x));
             int randomY = (int)Random.Range(GameAssets.instance.borderBot.localPosition.y + (int)Mathf.Ceil(GameAssets.instance.borderTop.localScale.y), GameAssets.instance.borderTop.localPosition.y - (int)Mathf.Ceil(GameAssets.instance.borderTop.localScale.y));
 
