@@ -94,7 +94,7 @@ public class SnakeGameHandler : MonoBehaviour
     private void SpawnSnakeHead()
     {
         Debug.Log("Spawned snake head.");
-        GameObject newSnakeHead = Instantiate(GameAssets.instance.snakeHeadPrefab, new Vector2(0, 0), Quaternion.identity);
+        GameObject newSnakeHead = Instantiate(GameAssets.instance.snakeHeadPrefab, Vector2.zero, Quaternion.identity);
         newSnakeHead.transform.parent = GameAssets.instance.snakeHolder;
         newSnakeHead.GetComponent<Snake>().SetSnakeHandler(this);
         snakeHead = newSnakeHead;
@@ -113,7 +113,7 @@ public class SnakeGameHandler : MonoBehaviour
             int randomX = (int)Random.Range(GameAssets.instance.borderLeft.localPosition.x + (int)Mathf.Ceil(GameAssets.instance.borderLeft.localScale.x), GameAssets.instance.borderRight.localPosition.x - (int)Mathf.Ceil(GameAssets.instance.borderLeft.localScale.x));
             int randomY = (int)Random.Range(GameAssets.instance.borderBot.localPosition.y + (int)Mathf.Ceil(GameAssets.instance.borderTop.localScale.y), GameAssets.instance.borderTop.localPosition.y - (int)Mathf.Ceil(GameAssets.instance.borderTop.localScale.y));
 
-            GameObject newFood = Instantiate(GameAssets.instance.foodPrefab, new Vector2(0, 0), Quaternion.identity);
+            GameObject newFood = Instantiate(GameAssets.instance.foodPrefab, Vector2.zero, Quaternion.identity);
             newFood.transform.parent = GameAssets.instance.foodHolder;
             newFood.transform.localPosition = new Vector3(randomX, randomY, 0);
 
