@@ -30,7 +30,7 @@ public class ClickManager : MonoBehaviour
                 }
                 else if (hit.collider.gameObject.CompareTag("CloseButton"))
                 {
-                    Destroy(hit.collider.gameObject.transform.gameObject);
+                    Destroy(hit.collider.gameObject);
                 }
                 else if (hit.collider.gameObject.CompareTag("Start"))
                 {

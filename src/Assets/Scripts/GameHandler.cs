@@ -143,7 +143,7 @@ public class GameHandler : MonoBehaviour
             {
                 notifActive = false;
                 Destroy(notif.transform.GetChild(1).GetChild(0).gameObject);
-                notif.gameObject.SetActive(false);
+                notif.SetActive(false);
             }
         }
     }
@@ -154,7 +154,6 @@ public class GameHandler : MonoBehaviour
         if (!notifActive)
         {
             notif.SetActive(true);
-            notif.gameObject.SetActive(true);
             notif.transform.GetChild(1).GetChild(0).gameObject.SetActive(true);
         }
         else
