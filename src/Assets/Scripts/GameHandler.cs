@@ -355,8 +355,8 @@ public class GameHandler : MonoBehaviour
         }
         float randomHor = Random.Range(left.position.x + horMargin, right.position.x - horMargin);
         float randomVer = Random.Range(bot.position.y + verMargin, top.position.y - verMargin);
-        GameObject tempPrefab = Instantiate(ppPrefab, new Vector2(randomHor, randomVer), Quaternion.identity);
-        tempPrefab.transform.parent = popUpHandler;
-        tempPrefab.GetComponent<SpriteRenderer>().sprite = ppSprite;
+        GameObject newPopUp = Instantiate(ppPrefab, new Vector2(randomHor, randomVer), Quaternion.identity);
+        newPopUp.transform.parent = popUpHandler;
+        newPopUp.GetComponent<SpriteRenderer>().sprite = ppSprite;
     }
 }
